@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace NorneMex
+{
+    public partial class App : Application
+    {
+    }
+}

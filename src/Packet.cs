@@ -1,0 +1,11 @@
+namespace NorneMex
+{
+    public class Packet
+    {
+        public enum PacketType
+        {
+            Read,
+            Write
+        }
+    }
+}
