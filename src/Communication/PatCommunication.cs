@@ -44,6 +44,10 @@ namespace NorneMex.Communication
 
         public bool openPort(String port)
         {
+            if (IsPortOpen())
+            {
+                pat_port.Close();
+            }
             pat_port = new SerialPort(port);
             pat_port.BaudRate = baudRate;
             try
