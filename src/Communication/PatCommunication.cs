@@ -46,7 +46,7 @@ namespace NorneMex.Communication
         {
             if (IsPortOpen())
             {
-                pat_port.Close();
+                closePort();
             }
             pat_port = new SerialPort(port);
             pat_port.BaudRate = baudRate;
